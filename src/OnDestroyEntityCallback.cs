@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives the entity being destroyed.
+/// </summary>
+public delegate void OnDestroyEntityDelegate(Entity entity);

@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives the Alive entity that died.
+/// </summary>
+public delegate void OnDieDelegate(Alive entity);
