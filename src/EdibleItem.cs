@@ -104,9 +104,9 @@ internal class EdibleItem : Alive
 
     //## METHODS #################################################
 
-    public override EntityTypes.ETYPE GetEntityType()
+    public override ETYPE GetEntityType()
     {
-        return EntityTypes.ETYPE.EDIBLE_ITEM;
+        return ETYPE.EDIBLE_ITEM;
     }
 
     //### public interface ######################################
@@ -250,7 +250,7 @@ internal class EdibleItem : Alive
         if (!isDropping || (isDropping && m_dropNbJumps > 1))
         {
             List<IAtlasItem> list = new List<IAtlasItem>();
-            WorldAtlas.Instance.GetByETYPE(EntityTypes.ETYPE.MICROWAVE, ref list);
+            WorldAtlas.Instance.GetByETYPE(ETYPE.MICROWAVE, ref list);
             foreach (Microwave microwave in list)
             {
                 if (microwave.grabbedItem != null)

@@ -8,9 +8,9 @@ internal class EdibleItemSpawner : Entity
     [System.NonSerialized]
     public float itemDetectionRadius = 1;
 
-    public override EntityTypes.ETYPE GetEntityType()
+    public override ETYPE GetEntityType()
     {
-        return EntityTypes.ETYPE.EDIBLE_ITEM_SPAWNER;
+        return ETYPE.EDIBLE_ITEM_SPAWNER;
     }
 
     /// <summary>

@@ -51,9 +51,9 @@ public class Entity : MonoBehaviour, IAtlasItem
     private List<Buff> tmp_toRemove = new List<Buff>();
 
     //### public interface ######################################
-    public virtual EntityTypes.ETYPE GetEntityType()
+    public virtual ETYPE GetEntityType()
     {
-        return EntityTypes.ETYPE.BASE;
+        return ETYPE.BASE;
     }
 
     public AtlasItemData GetAtlasItemData()
@@ -128,22 +128,22 @@ public class Entity : MonoBehaviour, IAtlasItem
 
     //### hierarchy #############################################
 
-    public bool IsParentOf(EntityTypes.ETYPE type)
+    public bool IsParentOf(ETYPE type)
     {
         return EntityTypes.isParentOf(GetEntityType(), type);
     }
 
-    public bool IsChildOf(EntityTypes.ETYPE type)
+    public bool IsChildOf(ETYPE type)
     {
         return EntityTypes.isChildOf(GetEntityType(), type);
     }
 
-    public bool IsEqualOrParentOf(EntityTypes.ETYPE type)
+    public bool IsEqualOrParentOf(ETYPE type)
     {
         return EntityTypes.isEqualOrParentOf(GetEntityType(), type);
     }
 
-    public bool IsEqualOrChildOf(EntityTypes.ETYPE type)
+    public bool IsEqualOrChildOf(ETYPE type)
     {
         return EntityTypes.isEqualOrChildOf(GetEntityType(), type);
     }
@@ -187,12 +187,12 @@ public class Entity : MonoBehaviour, IAtlasItem
         tmp_toRemove.Clear();
     }
 
-    public Buff GetBuff(Buff.BUFFTYPE type)
+    public Buff GetBuff(BUFFTYPE type)
     {
         return buffList.Find(result => result.GetBuffType() == type);
     }
 
-    public List<Buff> GetBuffs(Buff.BUFFTYPE type)
+    public List<Buff> GetBuffs(BUFFTYPE type)
     {
         return buffList.FindAll(result => result.GetBuffType() == type);
     }
@@ -249,5 +249,3 @@ public class Entity : MonoBehaviour, IAtlasItem
         }
     }
 }
-
-public delegate void OnDestroyEntityDelegate(Entity entity);

@@ -36,9 +36,9 @@ internal class Explosion : Entity
 
     private bool isStarted;
 
-    public override EntityTypes.ETYPE GetEntityType()
+    public override ETYPE GetEntityType()
     {
-        return EntityTypes.ETYPE.EXPLOSION;
+        return ETYPE.EXPLOSION;
     }
 
     public void StartExplode()
@@ -107,7 +107,7 @@ internal class Explosion : Entity
 
         // item can pop other (not owner) microwaves
         List<IAtlasItem> list = new List<IAtlasItem>();
-        WorldAtlas.Instance.GetByETYPE(EntityTypes.ETYPE.MICROWAVE, ref list);
+        WorldAtlas.Instance.GetByETYPE(ETYPE.MICROWAVE, ref list);
         foreach (Microwave microwave in list)
         {
             if (microwave == owner)
@@ -121,7 +121,7 @@ internal class Explosion : Entity
                 // The item is ejected before damage is applied, so the hit microwave loses its
                 // item even if the hit kills it.
                 microwave.EjectItem();
-                microwave.Hit(damage, EntityTypes.ETYPE.EXPLOSION);
+                microwave.Hit(damage, ETYPE.EXPLOSION);
                 hasHitTarget = true;
             }
         }

@@ -4,6 +4,8 @@
 /// </summary>
 public enum GameEventTypes
 {
+	UNDEFINED						= -1,
+
 	NONE							= 0,
 	MENU_PLAY						= 1,
 	START_MODE_ONLINE				= 2,

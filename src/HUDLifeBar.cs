@@ -68,9 +68,9 @@ public class HUDLifeBar : MonoBehaviour
 
     private void OnMicrowaveHit(Alive entity, int damage, ETYPE source)
     {
-        // Example: with life 5 and damage 2, images PV3 to PV5 blink, both ends included, and life
+        // Example: with life 5 and damage 2, images PV4 and PV5 blink, both ends included, and life
         // becomes 3.
-        int imageFrom = life - damage;
+        int imageFrom = life - damage + 1;
         int imageTo = life;
         // The results of these Clamp calls are discarded, so the indices reach StartBlink
         // unclamped; out-of-range names are skipped by the null check there.

@@ -68,9 +68,9 @@ internal class Microwave : Alive
 
     //### MonoBehaviour #################################
 
-    public override EntityTypes.ETYPE GetEntityType()
+    public override ETYPE GetEntityType()
     {
-        return EntityTypes.ETYPE.MICROWAVE;
+        return ETYPE.MICROWAVE;
     }
 
     //### public interface ######################################
@@ -187,7 +187,7 @@ internal class Microwave : Alive
         }
     }
 
-    public override void Hit(int damage, EntityTypes.ETYPE source)
+    public override void Hit(int damage, ETYPE source)
     {
         base.Hit(damage, source);
         // The freeze reaction only plays while the microwave is still alive; death is handled in
@@ -236,7 +236,7 @@ internal class Microwave : Alive
         }
     }
 
-    protected override void OnDie(EntityTypes.ETYPE source)
+    protected override void OnDie(ETYPE source)
     {
         animator.SetTrigger("TriggerDeath");
     }
