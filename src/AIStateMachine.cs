@@ -212,7 +212,7 @@ public class AIStateMachine : MonoBehaviour
 
     /// <summary>
     /// Returns null when the behavior is unknown or nothing scores above zero. Candidates pass on
-    /// Evaluate times weight, but the pick accumulates the raw weight only.
+    /// Evaluate times weight, and the pick accumulates that same score.
     /// </summary>
     protected StateInfo SelectNewStateAtRandom(int behaviorId)
     {
@@ -239,7 +239,7 @@ public class AIStateMachine : MonoBehaviour
         float accWeight = 0;
         foreach (StateInfo stateInfo in selectedStateInfoList)
         {
-            accWeight += stateInfo.weight;
+            accWeight += stateInfo.state.Evaluate() * stateInfo.weight;
             if (accWeight > rnd)
             {
                 return stateInfo;
@@ -273,7 +273,7 @@ public class AIStateMachine : MonoBehaviour
             StateInfo newStateInfo = null;
 
             // SELECT STATE - NEXT ROLE
-            if (_currentStateInfo.nextStateName != string.Empty || _currentStateInfo.nextBehaviorId != _currentBehaviorId)
+            if (_currentStateInfo.nextStateName != string.Empty || _currentStateInfo.nextBehaviorId != _currentStateInfo.behaviorId)
             {
                 // SELECT STATE - NEXT ROLE - STATE
                 if (_currentStateInfo.nextStateName != string.Empty)

@@ -311,6 +311,9 @@ public class GameManager : MonoBehaviour {
 		if(sceneName == Const.SCENE_MENUSPLASH) {
 			return false;
 		}
+		if (sceneName == Const.SCENE_MENURULES) {
+			return false;
+		}
 		if (sceneName == Const.SCENE_MENUMAIN) {
 			return false;
 		}

@@ -106,8 +106,12 @@ public class HUDLifeBar : MonoBehaviour
 
     public void StartBlink( int startIndex, int endIndex)
     {
-        // A new hit replaces any blink in progress; images from the earlier blink keep whatever
-        // alpha they had.
+        // A new hit replaces any blink in progress; the images that blink was losing are hidden at
+        // once.
+        foreach (Image image in m_blinkLifeImagesList)
+        {
+            image.gameObject.SetActive(false);
+        }
         m_blinkLifeImagesList = new List<Image>();
 
         // The flag and countdown are only set when the range is non-empty, i.e. startIndex <=
