@@ -1,8 +1,6 @@
 // Tests jobs 14-17 through the example's scenes: pause, change controls, end screen and input.
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -80,18 +78,7 @@ public class PauseInputTests
 	// TestGame.Start, with the platform and the pads plugged in before the scene boots.
 	static void Boot(RuntimePlatform platform, params string[] pads)
 	{
-		Engine.Reset();
-		foreach (FieldInfo field in typeof(EventManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
-		{
-			(field.GetValue(null) as IDictionary)?.Clear();
-			(field.GetValue(null) as IList)?.Clear();
-		}
-		Debug.writer = System.IO.TextWriter.Null;
-		Application.platform = platform;
-		Input.SetJoystickNames(pads);
-		Scenes.Register();
-		SceneManager.LoadScene(Const.SCENE_MENUSPLASH);
-		Engine.Step();
+		TestGame.Start(Const.SCENE_MENUSPLASH, platform, pads);
 		Engine.Step();
 	}
 

@@ -10,9 +10,10 @@ using Xunit;
 static class TestGame
 {
 	/// <summary>
-	/// A fresh engine with the example's scenes, SCENE loaded, and no event left from a previous test.
+	/// A fresh engine with the example's scenes, SCENE loaded on that platform with those pads
+	/// plugged, and no event left from a previous test.
 	/// </summary>
-	public static void Start(string scene)
+	public static void Start(string scene, RuntimePlatform platform = RuntimePlatform.LinuxPlayer, params string[] pads)
 	{
 		Engine.Reset();
 		foreach (FieldInfo field in typeof(EventManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
@@ -21,6 +22,8 @@ static class TestGame
 			(field.GetValue(null) as IList)?.Clear();
 		}
 		Debug.writer = System.IO.TextWriter.Null;
+		Application.platform = platform;
+		Input.SetJoystickNames(pads);
 		UnityEngine.Random.InitState(1);
 		Scenes.Register();
 		SceneManager.LoadScene(scene);
