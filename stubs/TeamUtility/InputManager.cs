@@ -9,7 +9,7 @@ namespace TeamUtility.IO
 {
 	public class InputManager : MonoBehaviour
 	{
-		public const string BindingsResource = "InputBindings";
+		private const string BindingsResource = "InputBindings";
 
 		private static List<InputConfiguration> m_configurations = new List<InputConfiguration>();
 		private static InputConfiguration m_currentConfiguration;
@@ -21,7 +21,7 @@ namespace TeamUtility.IO
 		}
 
 		/// <summary>Loads the bindings file again (configurations made at run time are kept).</summary>
-		public static void Reload()
+		private static void Reload()
 		{
 			m_loaded = true;
 			TextAsset bindings = Resources.Load(BindingsResource) as TextAsset;
@@ -45,7 +45,7 @@ namespace TeamUtility.IO
 		/// (such as one made by CreateInputConfiguration) are kept, so that whoever holds one still
 		/// finds it by name, whether this runs before or after its creator's Awake.
 		/// </summary>
-		public static void Load(IInputLoader loader)
+		private static void Load(IInputLoader loader)
 		{
 			List<InputConfiguration> loaded;
 			string defaultConfig;
