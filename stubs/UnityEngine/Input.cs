@@ -103,9 +103,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return IsDown(s_current, key); }
         public static bool GetKeyDown(KeyCode key) { return IsDown(s_current, key) && !IsDown(s_previous, key); }
         public static bool GetKeyUp(KeyCode key) { return !IsDown(s_current, key) && IsDown(s_previous, key); }
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
         // JoystickButtonN (330 + N) is down when button N is down on any joystick.
         private static bool IsDown(HashSet<KeyCode> state, KeyCode key)

@@ -374,7 +374,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
     }
 
     public class YieldInstruction

@@ -154,12 +154,6 @@ namespace UnityEngine
                 (position.y - c.y) / (2f * m_orthographicSize) + 0.5f,
                 position.z - c.z);
         }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 v = WorldToViewportPoint(position);
-            return new Vector3(m_rect.x * Screen.width + v.x * pixelWidth, m_rect.y * Screen.height + v.y * pixelHeight, v.z);
-        }
     }
 
     public struct AnimatorStateInfo
@@ -193,13 +187,8 @@ namespace UnityEngine
         public string lastTrigger { get { return triggers.Count > 0 ? triggers[triggers.Count - 1] : null; } }
 
         public void SetTrigger(string name) { triggers.Add(name); }
-        public void ResetTrigger(string name) { }
         public void SetBool(string name, bool value) { m_parameters[name] = value; }
         public bool GetBool(string name) { return Get(name, false); }
-        public void SetFloat(string name, float value) { m_parameters[name] = value; }
-        public float GetFloat(string name) { return Get(name, 0f); }
-        public void SetInteger(string name, int value) { m_parameters[name] = value; }
-        public int GetInteger(string name) { return Get(name, 0); }
 
         private T Get<T>(string name, T fallback)
         {
@@ -221,17 +210,6 @@ namespace UnityEngine
         internal void Advance(float dt)
         {
             m_normalizedTime += stateLength > 0f ? dt / stateLength : 1f;
-        }
-
-        // FNV-1a: the same number for the same name in every run.
-        public static int StringToHash(string name)
-        {
-            uint hash = 2166136261;
-            foreach (char c in name ?? "")
-            {
-                hash = (hash ^ c) * 16777619;
-            }
-            return (int)hash;
         }
     }
 }

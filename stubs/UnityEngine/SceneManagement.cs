@@ -16,7 +16,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name) { m_name = name; }
 
         public string name { get { return m_name ?? ""; } }
-        public bool IsValid() { return !string.IsNullOrEmpty(m_name); }
     }
 
     public static class SceneManager

@@ -36,7 +36,6 @@ namespace UnityEngine
         }
 
         public int childCount { get { return m_children.Count; } }
-        public Transform GetChild(int index) { return m_children[index]; }
 
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
