@@ -159,8 +159,15 @@ public static class Scenes
         menuSound.buttonSelectSound = Clip("ButtonSelect", 0.2f);
         menuSound.buttonValidateSound = Clip("ButtonValidate", 0.4f);
         managers.AddComponent<SettingsManager>();
-        managers.AddComponent<FXFactory>();
         gm.prefabsRequiredForInit = new GameObject[] { managers };
+    }
+
+    //### FXFactory (in every scene) ############################
+
+    // The effects belong to the scene: its own factory, outside the GameManager and its prefab.
+    static FXFactory AddFXFactory()
+    {
+        return Obj("FXFactory").AddComponent<FXFactory>();
     }
 
     //### menus #################################################
@@ -168,6 +175,7 @@ public static class Scenes
     static void BuildSplash()
     {
         AddGameManager();
+        AddFXFactory();
         ClickScreen<MenuSplash>("MenuSplash").mainThemeClip = Clip("MainTheme", 90f);
         GameObject canvas = MakeCanvas(null);
         Label(canvas, "Title", 640f, 400f, "Microwaves");
@@ -177,6 +185,7 @@ public static class Scenes
     static void BuildRules()
     {
         AddGameManager();
+        AddFXFactory();
         ClickScreen<MenuRules>("MenuRules").mainThemeClip = Clip("MainTheme", 90f);
         I18nText rules = Label(MakeCanvas(null), "Rules", 640f, 360f, "").gameObject.AddComponent<I18nText>();
         rules.textDefault = "Grab the falling food, wait for it to explode and blast the other microwaves. Last one standing wins.";
@@ -186,6 +195,7 @@ public static class Scenes
     static void BuildEndScreen()
     {
         AddGameManager();
+        AddFXFactory();
         ClickScreen<MenuEndScreen>("MenuEndScreen");
         Label(MakeCanvas(null), "Thanks", 640f, 360f, "Thanks for playing");
     }
@@ -193,6 +203,7 @@ public static class Scenes
     static void BuildMenuMain()
     {
         AddGameManager();
+        AddFXFactory();
         AudioClip theme = Clip("MainTheme", 90f);
         Obj("MenuMain").AddComponent<MenuMain>().mainThemeClip = theme;
 
@@ -321,6 +332,13 @@ public static class Scenes
         cam.AddComponent<GreyScale>();
         cam.AddComponent<CameraAutoScale>();
         Obj("SortingOrderOffsetManager").AddComponent<SortingOrderOffsetManager>();
+
+        // The fake ball, the effect with a script of its own.
+        GameObject ball = Engine.CreatePrefab("FakeBall");
+        ball.AddComponent<SpriteRenderer>().sprite = Spr("FakeBall", 32f, 32f);
+        ball.AddComponent<Rigidbody2D>();
+        ball.AddComponent<FXFakeBall>();
+        AddFXFactory().fxPoolInfoList.Add(new FXFactory.PoolInfo { id = FXID.FAKEBALL, prefab = ball });
 
         // Spawn points on the 16 x 9 field, one just above each microwave.
         GameObject spawn = Obj("SpawnManager");

@@ -17,12 +17,11 @@ public class CameraAutoScale : MonoBehaviour
 
     void ApplyAspectRatio()
     {
-        currentAppliedRatio = aspectRatio.x / aspectRatio.y;
-
         float aspectRatioDisplay = (float)Screen.width / Screen.height;
+        currentAppliedRatio = aspectRatioDisplay;
         // For example, a 4:3 screen against 16:9 gives 1.333/1.778 = 0.75: full width, 0.75
         // height, bars of 0.125 above and below.
-        float reductionRatio = aspectRatioDisplay / currentAppliedRatio;
+        float reductionRatio = aspectRatioDisplay / (aspectRatio.x / aspectRatio.y);
 
         Camera camera = GetComponent<Camera>();
 
@@ -55,7 +54,7 @@ public class CameraAutoScale : MonoBehaviour
     void Update()
     {
         // IF ASPECT RATIO CHANGE
-        if ((float)Screen.width / (float)Screen.height != aspectRatio.x / aspectRatio.y)
+        if ((float)Screen.width / (float)Screen.height != currentAppliedRatio)
         {
             ApplyAspectRatio();
         }

@@ -337,7 +337,8 @@ public class GameManager : MonoBehaviour {
 		}
 
 		foreach (PlayerInput p in localPlayerInputs) {
-			if (p.GetButtonDown(GameInput.BUTTON.MENU_PAUSE) && !m_isPauseActive) {
+			// The pause waits for the fight: a pause would replace the 3-2-1-GO popup for good.
+			if (p.GetButtonDown(GameInput.BUTTON.MENU_PAUSE) && !m_isPauseActive && LevelManager.Instance.state == LevelManager.STATE.INGAME) {
 				Pause();
 			}
 

@@ -87,7 +87,14 @@ public class PauseInputTests
 	[Fact]
 	public void Job14_Pause_EscapeFreezesGreysAndOpensPopup_EscapeResumes()
 	{
-		TestGame.StartLevel();
+		// Escape during the 3-2-1-GO leaves the countdown running.
+		TestGame.Start(Const.SCENE_GAMEMAIN);
+		Engine.Run(1.5f);
+		Pause();
+		Assert.False(GameManager.Instance.isPauseActive);
+		Engine.Run(5f);
+		Assert.Equal(LevelManager.STATE.INGAME, LevelManager.Instance.state);
+
 		Microwave p1 = P1();
 		Pause();
 		Assert.True(GameManager.Instance.isPauseActive);

@@ -128,9 +128,17 @@ public class SystemTests
 	[Fact]
 	public void Job21_Effects_PlayFromPoolWithTtlAndFade_ThenReturnAndReuse()
 	{
-		World();
-		FXFactory factory = Factory(FXID.SMOKE, SmokePrefab(), FXFactory.OVERFLOW_OP.CANCEL, 1, 1);
-		GameObject fx = factory.PlayFX(FXID.SMOKE, new Vector2(1f, 2f), 1f, 0.5f);
+		// The game scene's own factory, reached from the splash by two scene changes.
+		TestGame.Start(Const.SCENE_MENUSPLASH);
+		for (int i = 0; i < 2; i++)
+		{
+			Engine.Run(1.6f);
+			TestGame.Press(KeyCode.Return);
+			Engine.Run(0.6f);
+		}
+		Assert.Equal(Const.SCENE_GAMEMAIN, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		FXFactory factory = FXFactory.Instance;
+		GameObject fx = factory.PlayFX(FXID.FAKEBALL, new Vector2(1f, 2f), 1f, 0.5f);
 		Assert.True(fx.activeSelf);
 		Assert.Equal(new Vector3(1f, 2f, 0f), fx.transform.position);
 		Engine.Run(0.75f);
@@ -138,7 +146,7 @@ public class SystemTests
 		Engine.Run(0.5f);
 		Assert.False(fx.activeSelf);
 
-		Assert.Same(fx, factory.PlayFX(FXID.SMOKE, Vector2.zero, 1f, 0.5f));
+		Assert.Same(fx, factory.PlayFX(FXID.FAKEBALL, Vector2.zero, 1f, 0.5f));
 		Assert.True(fx.activeSelf);
 		Assert.Equal(1f, fx.GetComponent<SpriteRenderer>().color.a);
 	}
@@ -181,7 +189,7 @@ public class SystemTests
 	}
 
 	[Fact]
-	public void CameraAutoScale_LetterboxThenPillarbox()
+	public void CameraAutoScale_LetterboxThenPillarboxThenFull()
 	{
 		World();
 		Screen.width = 1024;
@@ -197,6 +205,11 @@ public class SystemTests
 		Assert.Equal(0.75f, camera.rect.width, 3);
 		Assert.Equal(0.125f, camera.rect.x, 3);
 		Assert.Equal(1f, camera.rect.height);
+
+		Screen.width = 1280;
+		Screen.height = 720;
+		Engine.Step();
+		Assert.Equal(new Rect(0f, 0f, 1f, 1f), camera.rect);
 	}
 
 	[Fact]
