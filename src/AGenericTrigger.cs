@@ -36,6 +36,12 @@ public abstract class AGenericTrigger : MonoBehaviour {
         collided.entity = other.gameObject.GetComponentInParent<Entity>();
         collided.collider = other;
 
+        // Only entities are tracked; a collider with no Entity above it is ignored.
+        if (null == collided.entity)
+        {
+            return;
+        }
+
         if (!toApplyList.Contains(collided))
         {
             // The destroy callback is subscribed once per entity, on its first collider.
@@ -107,12 +113,13 @@ public abstract class AGenericTrigger : MonoBehaviour {
     }
     
     /// <summary>
-    /// Calls OnExit for every pair but leaves the destroy callbacks subscribed.
+    /// Calls OnExit for every pair and unsubscribes their destroy callbacks.
     /// </summary>
     public void Reset()
     {
         foreach (Collided c in toApplyList)
         {
+            c.entity.onDestroyDelegate -= Remove;
             OnExit(c.entity, c.collider);
         }
 

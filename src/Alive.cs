@@ -694,8 +694,9 @@ public class Alive : Entity
     private void SyncedMovement()
     {
         // Interpolates between the last two received positions, allowing up to 50% extrapolation
-        // either way.
-        float lerp = Mathf.Max(-0.5f, Mathf.Min(1.5f, (Time.time - synchTime) / (synchTime - previousSynchTime)));
+        // either way; with no time between them, the last one is taken.
+        float synchDelay = synchTime - previousSynchTime;
+        float lerp = (synchDelay > 0f) ? Mathf.Max(-0.5f, Mathf.Min(1.5f, (Time.time - synchTime) / synchDelay)) : 1f;
 
         Vector3 position = ((syncEndPosition - syncStartPosition) * lerp) + syncStartPosition;
         transform.position = position;

@@ -66,7 +66,7 @@ public class ButtonMenu : ButtonBase
 
 	public void Trigger(PlayerInput input)
 	{
-		if (eventType != GameEventTypes.NONE)
+		if (enabled && eventType != GameEventTypes.NONE)
 		{
 			EventManager.Raise(new InputEvent(eventType, input));
 		}

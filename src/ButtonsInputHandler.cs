@@ -148,13 +148,14 @@ public class ButtonsInputHandler : MonoBehaviour
             return;
         }
 
-        // Skips disabled buttons and wraps around. If every button is disabled this loop never
-        // ends.
+        // Skips disabled buttons and wraps around. If every button is disabled the loop stops
+        // back on the button it started from.
+        ButtonMenu startButton = CurrentButton;
         do
         {
             SetButtonIndex(GetButtonIndex() - 1);
         }
-        while (!CurrentButton.enabled);
+        while (!CurrentButton.enabled && CurrentButton != startButton);
     }
 
     private void OnMoveDown()
@@ -165,11 +166,12 @@ public class ButtonsInputHandler : MonoBehaviour
             return;
         }
 
+        ButtonMenu startButton = CurrentButton;
         do
         {
             SetButtonIndex(GetButtonIndex() + 1);
         }
-        while (!CurrentButton.enabled);
+        while (!CurrentButton.enabled && CurrentButton != startButton);
     }
 
     // Index relative methods

@@ -36,8 +36,8 @@ public class CameraManager : MonoBehaviour
     private float followSpeedMax;
     private float followSpeedMaxDistance;
 
-    private Vector2 boundsMin = Vector2.zero;
-    private Vector2 boundsMax = Vector2.zero;
+    private Vector2 boundsMin = new Vector2(float.NegativeInfinity, float.NegativeInfinity);
+    private Vector2 boundsMax = new Vector2(float.PositiveInfinity, float.PositiveInfinity);
 
     /*
      * MonoBehaviour METHODS

@@ -52,9 +52,6 @@ public class GameManager : MonoBehaviour {
 			this.gameObject.transform.parent = null;
 			DontDestroyOnLoad(this);
 			InitInstance();
-			// Subscribed only by the first instance, so later copies destroyed below never react
-			// to scene loads.
-			SceneManager.sceneLoaded += (scene, mode) => OnSceneLoaded(scene, mode);
 		}
 		else if (this != _instance) {
 			Destroy(this.gameObject);
@@ -198,10 +195,8 @@ public class GameManager : MonoBehaviour {
 		// Effects belong to the old scene, so they are destroyed before the load.
 		FXFactory.Instance.Reset();
 
+		// The scene loads at end of frame; OnSceneLoaded then loads the music of the new scene.
 		SceneManager.LoadScene(newScene_);
-		// The scene loads at end of frame, so the active scene here is still the old one.
-		// OnSceneLoaded calls this again with the new scene.
-		LoadInGameMusic();
 		m_nextSceneToLoad = null;
 
 		Cursor.visible = true;
@@ -361,6 +356,9 @@ public class GameManager : MonoBehaviour {
 		}
 
         EventManager.AddListener<BaseEvent>(GameEventTypes.EXIT_GAME, OnExit);
+		// Subscribed only by the first instance, from Awake or from a lookup before it, so later
+		// copies destroyed in Awake never react to scene loads.
+		SceneManager.sceneLoaded += (scene, mode) => OnSceneLoaded(scene, mode);
 	}
 
 	private void InstantiatePrefabsRequiredForInit() {

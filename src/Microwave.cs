@@ -96,8 +96,12 @@ internal class Microwave : Alive
                 animator.SetTrigger("TriggerLoad");
                 StartCoroutine(Timer.Start(.3f, false, () =>
                 {
-                    m_heatingSoundId = SoundEffectManager.Instance.PlaySound(heatingClip);
-                    animator.SetTrigger("TriggerCharge");
+                    // An item ejected in the meantime does not heat.
+                    if (null != grabbedItem)
+                    {
+                        m_heatingSoundId = SoundEffectManager.Instance.PlaySound(heatingClip);
+                        animator.SetTrigger("TriggerCharge");
+                    }
                 }));
                 break;
             case EdibleItem.GRAB_ACTION.EXPLODE_IMMEDIATLY:

@@ -82,8 +82,9 @@ public class MusicManager : MonoBehaviour
 
     public void PlayMusic(AudioClip audioClip)
     {
-        // Asking for the clip already set does nothing, so an ongoing fade is not restarted.
-        if (audioClip != musicSource.clip)
+        // Asking for the clip already set does nothing, so an ongoing fade is not restarted, unless
+        // that clip is fading out to stop.
+        if (audioClip != musicSource.clip || this.fadeState == FADESTATE.IN)
         {
             // First stop
             this.StopMusic();

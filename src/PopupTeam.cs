@@ -26,8 +26,7 @@ public class PopupTeam : APopup
 	private float deadzone = 0.3f;
 	private List<ButtonMultipleController> m_allButtons = new List<ButtonMultipleController>();
 	/// <summary>
-	/// Selection history per active input; only inputs that got a fresh number in OnActivateInput
-	/// have an entry here.
+	/// Selection history per active input, made when OnActivateInput gives it a number.
 	/// </summary>
 	Dictionary<PlayerInput, List<ButtonMultipleController>> m_selectedButtonsPerInput = new Dictionary<PlayerInput, List<ButtonMultipleController>>();
 
@@ -281,21 +280,20 @@ public class PopupTeam : APopup
 
 		IEnumerable<int>diff = numberAvailable.Except(numberAlreadyUsed);
 
-		// A returning input keeps its old number only if that number is still in use by some
-		// input.
-		if ((input.lastPlayerNumber > 0) && (numberAlreadyUsed.IndexOf (input.lastPlayerNumber) > -1)) 
+		// A returning input keeps its old number only if no other input uses it now.
+		if ((input.lastPlayerNumber > 0) && (numberAlreadyUsed.IndexOf (input.lastPlayerNumber) == -1)) 
 		{
 			input.playerNumber = input.lastPlayerNumber;
 		} 
 		else 
 		{
 			input.playerNumber = diff.ElementAt (0);
-			nbActive += 1;
-
-			m_selectedButtonsPerInput [input] = new List<ButtonMultipleController> ();
-
-			noSelection.AddCursorInput (input);
 		}
+		nbActive += 1;
+
+		m_selectedButtonsPerInput [input] = new List<ButtonMultipleController> ();
+
+		noSelection.AddCursorInput (input);
 
 		List<ButtonMultipleController> lstSelectedButtons = GetSelectedButtons();
 		// If every slot already has a team choice, the input with the most choices loses its

@@ -68,9 +68,7 @@ class SpawnManager : MonoBehaviour
 		{
 			m_spawnCountdown -= Time.deltaTime;
 
-			// A countdown that lands exactly on 0 is neither positive nor negative, so no further
-			// wave ever fires.
-			if (m_spawnCountdown < 0)
+			if (m_spawnCountdown <= 0)
 			{
 				ApplyWave(m_currentWave);
 				m_currentWave = GetNextWave(m_currentWave);

@@ -33,7 +33,8 @@ public class Timer
 			{
 				yield return new WaitForSeconds (duration);
 
-				if (callback != null)
+				// A Stop during the wait cancels this call.
+				if (callback != null && !stop)
 				{
 					callback ();
 				}

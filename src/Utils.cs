@@ -68,7 +68,7 @@ public class Utils
 	public static string ObjectToString<T>(T obj) where T : class
 	{
 		byte[] bytes = ObjectToByteArray<T>(obj);
-		return System.Convert.ToBase64String(bytes);
+		return (null == bytes) ? string.Empty : System.Convert.ToBase64String(bytes);
 	}
 
 	public static T StringToObject<T>(string str) where T : class
@@ -217,9 +217,9 @@ public class Utils
 	{
 		if(step <= 0)
 			return angle;
-		// step is integer-divided by 2, so odd steps lose their half. For example, step 8 rounds
+		// Rounds to the nearest of step directions around the circle. For example, step 8 rounds
 		// to the nearest PI/4.
-		return Mathf.Floor ((angle + Mathf.PI / step) * (step / 2) / Mathf.PI) * Mathf.PI / (step / 2);
+		return Mathf.Floor ((angle + Mathf.PI / step) * (step / 2f) / Mathf.PI) * Mathf.PI / (step / 2f);
 	}
 	
 	public static Vector2 AddRandomAngleToDirection(Vector2 dir, float angleRange)

@@ -221,6 +221,7 @@ public class EntityAiUtilsTests
 			Alive remote = MakeAlive("Remote", Vector3.zero);
 			remote.GetComponent<NetworkView>().isMine = false;
 			Engine.Step();
+			Assert.Equal(Vector3.zero, remote.transform.position);
 			Receive(remote, Vector3.zero);
 			Engine.Run(0.5f);
 			Receive(remote, new Vector3(4f, 0f, 0f));
@@ -399,6 +400,14 @@ public class EntityAiUtilsTests
 		Object.Destroy(other);
 		Engine.Step();
 		Assert.Equal(new[] { "enter Other", "stay", "exit Other" }, trigger.log);
+
+		// A collider with no Entity above it is ignored.
+		trigger.log.Clear();
+		int errors = Debug.errorCount;
+		Box("Rock", Vector3.zero, 1f);
+		Engine.Step();
+		Assert.Empty(trigger.log);
+		Assert.Equal(errors, Debug.errorCount);
 	}
 
 	[Fact]
@@ -438,6 +447,7 @@ public class EntityAiUtilsTests
 		Assert.Equal(-Mathf.PI / 2f, Utils.GetAngleInRad(Vector2.right, Vector2.down), 4);
 		Assert.Equal(Mathf.PI / 4f, Utils.DiscretizeAngle(0.9f, 8), 4);
 		Assert.Equal(0.9f, Utils.DiscretizeAngle(0.9f, 0));
+		Assert.Equal(0f, Utils.DiscretizeAngle(0.9f, 1));
 
 		float angle;
 		Assert.True(Utils.CalculateAngleForShot(Vector2.zero, new Vector2(10f, 0f), 10f, 9.8f, false, out angle));

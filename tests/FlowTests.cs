@@ -1,6 +1,8 @@
 // Tests the game's flow: boot, splash screen, rules screen and scene change (jobs 1, 2, 3, 6).
+using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -26,6 +28,17 @@ public class FlowTests
 			count += root.GetComponentsInChildren<T>(true).Length;
 		}
 		return count;
+	}
+
+	// Looks the GameManager up in its Awake, as any script of a scene may before the GameManager wakes.
+	public class EarlyLookup : MonoBehaviour
+	{
+		public GameManager found;
+
+		void Awake()
+		{
+			found = GameManager.Instance;
+		}
 	}
 
 	// SCENE started on Windows with a pad plugged: input 0 is the pad, input 1 the keyboard.
@@ -173,6 +186,28 @@ public class FlowTests
 		Assert.Same(main, manager.mainPlayerInput);
 		Assert.Equal(1, Count<GameManager>());
 		Assert.Equal(1, Count<PlayerInput>());
+	}
+
+	[Fact]
+	public void GameManager_LookedUpBeforeItsAwake_StillLoadsTheLevelMusicOnARetry()
+	{
+		// The game scene, with a script that wakes before its GameManager.
+		Action buildGame = (Action)Delegate.CreateDelegate(typeof(Action), typeof(Scenes).GetMethod("BuildGame", BindingFlags.NonPublic | BindingFlags.Static));
+		Engine.RegisterScene("EarlyLookupGame", () =>
+		{
+			new GameObject("EarlyLookup").AddComponent<EarlyLookup>();
+			buildGame();
+		});
+		TestGame.Start("EarlyLookupGame");
+		Assert.Same(GameManager.Instance, TestGame.Find<EarlyLookup>().found);
+		Engine.Run(5f);
+		AudioSource music = MusicManager.Instance.GetComponent<AudioSource>();
+		GameManager.Instance.GameOver();
+		Engine.Run(1.5f);
+		Assert.Null(music.clip);
+		TestGame.Press(KeyCode.Return);
+		Engine.Run(1f);
+		Assert.Equal("InGameTheme", music.clip.name);
 	}
 
 	[Fact]

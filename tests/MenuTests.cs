@@ -102,6 +102,25 @@ public class MenuTests
 		}
 		Assert.Equal("1P", Selected());
 
+		// A disabled button takes neither a click nor validate; with every button disabled the
+		// stick leaves the selection where it is.
+		ButtonMenu[] buttons = All<PopupMain>()[0].GetComponentsInChildren<ButtonMenu>();
+		buttons[0].enabled = false;
+		TestGame.Click(640f, 420f);
+		Input.SetMousePosition(Vector3.zero);
+		Tap(KeyCode.Return);
+		Assert.Equal(POPUPTYPE.MAIN, Open());
+		foreach (ButtonMenu button in buttons)
+		{
+			button.enabled = false;
+		}
+		Tap(KeyCode.DownArrow);
+		Assert.Equal("1P", Selected());
+		foreach (ButtonMenu button in buttons)
+		{
+			button.enabled = true;
+		}
+
 		// Mouse over Rules selects it, a click triggers it.
 		Input.SetMousePosition(new Vector3(640f, 260f, 0f));
 		Engine.Run(2 * Engine.frameTime);

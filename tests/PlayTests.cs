@@ -357,6 +357,13 @@ public class PlayTests
 			Engine.Step();
 		}
 		TestGame.Press(KeyCode.Return);
+		// From the frame the next scene loads, the level's music is back on a retry only.
+		AudioSource music = MusicManager.Instance.GetComponent<AudioSource>();
+		for (int i = 0; i < 120 && level != null; i++)
+		{
+			Engine.Step();
+		}
+		Assert.Equal(scene == Const.SCENE_GAMEMAIN ? "InGameTheme" : null, null != music.clip ? music.clip.name : null);
 		Engine.Run(1.2f);
 		Assert.Equal(scene, SceneManager.GetActiveScene().name);
 		Assert.True(level == null);

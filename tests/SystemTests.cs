@@ -95,7 +95,6 @@ public class SystemTests
 		CameraManager camera = MainCamera();
 		Entity hero = new GameObject("Hero").AddComponent<Entity>();
 		hero.transform.position = new Vector3(3f, 0f, 0f);
-		camera.SetCameraBounds(-20f, 20f, -20f, 20f);
 		camera.Follow("Hero", Vector2.zero, 6f);
 		Engine.Run(0.25f);
 		Assert.Equal(1.5f, camera.transform.position.x, 1);
@@ -103,6 +102,7 @@ public class SystemTests
 		Assert.Equal(new Vector3(3f, 0f, -10f), camera.transform.position);
 
 		// Bounds keep the 17.8 x 10 view inside x <= 20.
+		camera.SetCameraBounds(-20f, 20f, -20f, 20f);
 		hero.transform.position = new Vector3(30f, 0f, 0f);
 		Engine.Run(5f);
 		Assert.Equal(20f - 80f / 9f, camera.transform.position.x, 3);
