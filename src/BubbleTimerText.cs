@@ -112,6 +112,6 @@ public class BubbleTimerText : MonoBehaviour
 
 		transform.position = new Vector3(0.0f,0.0f,0.0f);
 
-		rectTransform.anchoredPosition = (Vector2)pos;
+		rectTransform.anchoredPosition = pos;
 	}
 }

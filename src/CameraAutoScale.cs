@@ -54,7 +54,7 @@ public class CameraAutoScale : MonoBehaviour
     void Update()
     {
         // IF ASPECT RATIO CHANGE
-        if ((float)Screen.width / (float)Screen.height != currentAppliedRatio)
+        if ((float)Screen.width / Screen.height != currentAppliedRatio)
         {
             ApplyAspectRatio();
         }

@@ -136,7 +136,7 @@ public class FXFactory : MonoBehaviour {
 			return null;
 		}
 
-		GameObject go = Instantiate(info.prefab) as GameObject;
+		GameObject go = Instantiate(info.prefab);
 		// Adds a new FXBase on top of whatever the prefab already has.
 		FXBase fx = go.AddComponent<FXBase>();
 		fx.id = info.id;

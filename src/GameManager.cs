@@ -363,7 +363,7 @@ public class GameManager : MonoBehaviour {
 
 	private void InstantiatePrefabsRequiredForInit() {
 		foreach (GameObject prefab in prefabsRequiredForInit) {
-			GameObject go = Instantiate(prefab) as GameObject;
+			GameObject go = Instantiate(prefab);
 			go.transform.SetParent(this.transform);
 		}
 	}

@@ -38,7 +38,7 @@ public class SoundEffectManager : MonoBehaviour
         // The channel count is read only here; changing nbChannels later has no effect.
         for (int i = 0; i < this.nbChannels; ++i)
         {
-            AudioSource channelSource = (AudioSource)Instantiate(this.sourceChannelPrefab);
+            AudioSource channelSource = Instantiate(this.sourceChannelPrefab);
             channelSource.gameObject.name = "Channel" + i;
             channelSource.transform.parent = this.transform;
 

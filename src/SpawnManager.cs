@@ -200,7 +200,7 @@ class SpawnManager : MonoBehaviour
 		case WAVE_TYPE.WAVE10:
 			// The cup noodle is dropped at the origin rather than through a spawner, and it
 			// assumes cupNoodlePrefab is set.
-			var item = Instantiate (cupNoodlePrefab) as EdibleItem;
+			var item = Instantiate (cupNoodlePrefab);
 			item.Drop (Vector2.zero);
 			// Tries once per spawner; spawners taken earlier in this loop are expected to report
 			// themselves as no longer free.
@@ -253,7 +253,7 @@ class SpawnManager : MonoBehaviour
 		}
 
 		EdibleItem prefab = itemsPrefabList[Random.Range (0, itemsPrefabList.Count)];
-		EdibleItem item = Instantiate(prefab) as EdibleItem;
+		EdibleItem item = Instantiate(prefab);
 		item.transform.position = transform.position;
 		return item;
 	}
@@ -268,7 +268,7 @@ class SpawnManager : MonoBehaviour
 		}
 		
 		EdibleItem prefab = itemsCategoryList[Random.Range (0, itemsCategoryList.Count)];
-		EdibleItem item = Instantiate(prefab) as EdibleItem;
+		EdibleItem item = Instantiate(prefab);
 		
 		item.transform.position = transform.position;
 		

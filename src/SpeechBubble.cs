@@ -89,6 +89,6 @@ public class SpeechBubble : MonoBehaviour
 		// Position is reset before setting anchoredPosition, which then gives the final place.
 		transform.position = new Vector3(0.0f,0.0f,0.0f);
 
-		rectTransform.anchoredPosition = (Vector2)pos;
+		rectTransform.anchoredPosition = pos;
 	}
 }
