@@ -698,7 +698,6 @@ public class Alive : Entity
         float synchDelay = synchTime - previousSynchTime;
         float lerp = (synchDelay > 0f) ? Mathf.Max(-0.5f, Mathf.Min(1.5f, (Time.time - synchTime) / synchDelay)) : 1f;
 
-        Vector3 position = ((syncEndPosition - syncStartPosition) * lerp) + syncStartPosition;
-        transform.position = position;
+        transform.position = ((syncEndPosition - syncStartPosition) * lerp) + syncStartPosition;
     }
 }

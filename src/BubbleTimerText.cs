@@ -66,9 +66,7 @@ public class BubbleTimerText : MonoBehaviour
 		if( null != microwave )
 		{
 			// An anchorTimerText on the microwave is used if present, otherwise its own position.
-			Vector2 _worldPosition = null!=microwave.anchorTimerText ? (Vector2)microwave.anchorTimerText.transform.position : (Vector2)microwave.transform.position;
-
-			worldPosition = (Vector2)_worldPosition;
+			worldPosition = null!=microwave.anchorTimerText ? (Vector2)microwave.anchorTimerText.transform.position : (Vector2)microwave.transform.position;
 
 			if (microwave.explosionCountdown > 0f)
 			{

@@ -257,8 +257,7 @@ internal class EdibleItem : Alive
                 {
                     continue;
                 }
-                Vector3 vector3 = microwave.transform.position - transform.position;
-                float distSqr = vector3.sqrMagnitude;
+                float distSqr = (microwave.transform.position - transform.position).sqrMagnitude;
                 if (distSqr < grabRange * grabRange)
                 {
                     isCatchable = true;

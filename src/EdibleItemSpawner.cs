@@ -21,8 +21,7 @@ internal class EdibleItemSpawner : Entity
     {
         foreach (EdibleItem item in EdibleItem.allItems)
         {
-            Vector3 vector3 = item.transform.position - transform.position;
-            float distSqr = vector3.sqrMagnitude;
+            float distSqr = (item.transform.position - transform.position).sqrMagnitude;
             if (distSqr < itemDetectionRadius * itemDetectionRadius)
             {
                 return false;
@@ -32,8 +31,7 @@ internal class EdibleItemSpawner : Entity
             if (item.isDropping)
             {
                 Vector2 spawnerPos = transform.position;
-                Vector2 vector2 = item.dropDestination - spawnerPos;
-                distSqr = vector2.sqrMagnitude;
+                distSqr = (item.dropDestination - spawnerPos).sqrMagnitude;
                 if (distSqr < itemDetectionRadius * itemDetectionRadius)
                 {
                     return false;

@@ -88,8 +88,7 @@ internal class Explosion : Entity
         // Scale grows linearly with range, and alpha falls from 1 to minAlpha. Example: at half
         // range, alpha = 1 - 0.7*0.5 = 0.65.
         float scale = scaleFactor * m_range;
-        Vector3 scaleVector3 = new Vector3(scale, scale, 1);
-        transform.localScale = scaleVector3;
+        transform.localScale = new Vector3(scale, scale, 1);
         float alpha = 1 - (1 - minAlpha) * rangeRatio;
         Color color = m_spriteRenderer.color;
         color.a = alpha;
@@ -114,8 +113,7 @@ internal class Explosion : Entity
             {
                 continue; // ignore the microwave that exploded
             }
-            Vector3 vector3 = microwave.transform.position - transform.position;
-            float distSqr = vector3.sqrMagnitude;
+            float distSqr = (microwave.transform.position - transform.position).sqrMagnitude;
             if (distSqr < m_range * m_range)
             {
                 // The item is ejected before damage is applied, so the hit microwave loses its

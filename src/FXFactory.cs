@@ -117,11 +117,10 @@ public class FXFactory : MonoBehaviour {
 		}
 
 		if (fx != null) {
-			Vector3 fxPos = pos;
 			// Scale and rotation are reset from the prefab because effects are reused.
 			fx.transform.localScale = info.prefab.transform.localScale;
 			fx.transform.localRotation = info.prefab.transform.localRotation;
-			fx.transform.position = fxPos;
+			fx.transform.position = pos;
 			fx.Play(ttl, fadeDuration);
 			// Appended last, which keeps the list ordered oldest first.
 			fxPlayedDict[id].Add(fx);

@@ -210,13 +210,7 @@ public class GameManager : MonoBehaviour {
 			}
 
 			//MicrowaveSkinOrder
-			List<Microwave.SKIN> randomList = new List<Microwave.SKIN>();
-			randomList.Add(Microwave.SKIN.SKIN1);
-			randomList.Add(Microwave.SKIN.SKIN2);
-			randomList.Add(Microwave.SKIN.SKIN3);
-			randomList.Add(Microwave.SKIN.SKIN4);
-			randomList.Add(Microwave.SKIN.SKIN5);
-			Microwave.skinsRandomList = randomList;
+			Microwave.skinsRandomList = new List<Microwave.SKIN> { Microwave.SKIN.SKIN1, Microwave.SKIN.SKIN2, Microwave.SKIN.SKIN3, Microwave.SKIN.SKIN4, Microwave.SKIN.SKIN5 };
 		}
 	}
 

@@ -57,13 +57,7 @@ internal class Microwave : Alive
     /// </summary>
     static Microwave ()
     {
-        List<SKIN> tmpList = new List<SKIN>();
-        tmpList.Add(SKIN.SKIN1);
-        tmpList.Add(SKIN.SKIN2);
-        tmpList.Add(SKIN.SKIN3);
-        tmpList.Add(SKIN.SKIN4);
-        tmpList.Add(SKIN.SKIN5);
-        skinsRandomList = tmpList;
+        skinsRandomList = new List<SKIN> { SKIN.SKIN1, SKIN.SKIN2, SKIN.SKIN3, SKIN.SKIN4, SKIN.SKIN5 };
     }
 
     //### MonoBehaviour #################################

@@ -61,8 +61,7 @@ public class Utils
 		memStream.Write(arrBytes, 0, arrBytes.Length);
 		memStream.Seek(0, SeekOrigin.Begin);
 
-		var obj = (T)_objToByteBinFormatter.Deserialize(memStream);
-		return obj;
+		return (T)_objToByteBinFormatter.Deserialize(memStream);
 	}
 
 	public static string ObjectToString<T>(T obj) where T : class
