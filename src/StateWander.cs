@@ -40,8 +40,7 @@ public class StateWander : AIState
     {
         _countdown = UnityEngine.Random.Range(_durationMin, _durationMax);
 
-        // 2π radians, a full circle.
-        float angle = UnityEngine.Random.Range(0f, 6.2831855f);
+        float angle = UnityEngine.Random.Range(0f, UnityEngine.Mathf.PI * 2f);
         angle = Utils.DiscretizeAngle(angle, this._directionStep);
 
         this.direction.x = UnityEngine.Mathf.Cos(angle);
