@@ -575,9 +575,9 @@ public class Alive : Entity
             // which hides the sprite.
             int blink = Mathf.FloorToInt((invincibleDuration - invincibleCountdown) / invincibleBlinkPeriode);
 
-            bool sprite = (blink % 2 == 1);
+            bool visible = (blink % 2 == 1);
             
-            SetAlpha(sprite ? 1 : 0f);
+            SetAlpha(visible ? 1 : 0f);
         }
     }
 

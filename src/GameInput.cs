@@ -14,7 +14,7 @@ public class GameInput : MonoBehaviour {
 
 	private InputConfiguration configXBox360Mac;
 	private InputConfiguration configXBox360PC;
-	private InputConfiguration configJXDS7300AndroidId;
+	private InputConfiguration configJXDS7300Android;
 	private InputConfiguration configKeyboard;
 
 	private InputConfiguration currentConfig;
@@ -90,7 +90,7 @@ public class GameInput : MonoBehaviour {
 
 		configXBox360Mac = InputManager.GetConfiguration(InputXBox360MacId);
 		configXBox360PC = InputManager.GetConfiguration(InputXBox360PCId);
-		configJXDS7300AndroidId = InputManager.GetConfiguration(InputJXDS7300AndroidId);
+		configJXDS7300Android = InputManager.GetConfiguration(InputJXDS7300AndroidId);
 		// French systems get the AZERTY keyboard layout and all others get QWERTY.
 		switch (Application.systemLanguage) {
 			case SystemLanguage.French:
@@ -170,7 +170,7 @@ public class GameInput : MonoBehaviour {
 
 				case RuntimePlatform.Android:
 					{
-						inputConfig = _instance.configJXDS7300AndroidId;
+						inputConfig = _instance.configJXDS7300Android;
 						unityJoystickNumber = _instance.nbJoystickUsed;
 						_instance.nbJoystickUsed++;
 					}

@@ -35,7 +35,7 @@ public class MenuEndScreen : MonoBehaviour
 			return;
 		}
 		
-		PlayerInput playerInputInput = null;
+		PlayerInput pressingInput = null;
 		
 		foreach (PlayerInput playerInput in GameManager.Instance.localPlayerInputs)
 		{
@@ -45,13 +45,13 @@ public class MenuEndScreen : MonoBehaviour
 			{
 				if (playerInput.GetButtonDown(button))
 				{					
-					playerInputInput = playerInput;
+					pressingInput = playerInput;
 					break;
 				}
 			}
 		}
 		
-		if (playerInputInput != null)
+		if (pressingInput != null)
 		{
 			MusicManager.Instance.StopMusic(false);
 			GameManager.Instance.LoadScene(Const.SCENE_MENUSPLASH, true);

@@ -40,7 +40,7 @@ public class MenuRules : MonoBehaviour
 			return;
 		}
 		
-		PlayerInput playerInputInput = null;
+		PlayerInput pressingInput = null;
 		
 		foreach (PlayerInput playerInput in GameManager.Instance.localPlayerInputs)
 		{
@@ -48,16 +48,16 @@ public class MenuRules : MonoBehaviour
 			{
 				if (playerInput.GetButtonDown(button))
 				{					
-					playerInputInput = playerInput;
+					pressingInput = playerInput;
 					break;
 				}
 			}
 		}
 		
-		if (playerInputInput != null)
+		if (pressingInput != null)
 		{
 			SoundMenuManager.Instance.PlayButtonValidateSound();
-			GameManager.Instance.mainPlayerInput = playerInputInput;
+			GameManager.Instance.mainPlayerInput = pressingInput;
 			MusicManager.Instance.StopMusic(false);
 			GameManager.Instance.LoadScene(Const.SCENE_GAMEMAIN, true);
 		}

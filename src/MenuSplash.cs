@@ -44,7 +44,7 @@ public class MenuSplash : MonoBehaviour
 			return;
 		}
 		
-		PlayerInput playerInputInput = null;
+		PlayerInput pressingInput = null;
 		
 		foreach (PlayerInput playerInput in GameManager.Instance.localPlayerInputs)
 		{
@@ -54,16 +54,16 @@ public class MenuSplash : MonoBehaviour
 			{
 				if (playerInput.GetButtonDown(button))
 				{					
-					playerInputInput = playerInput;
+					pressingInput = playerInput;
 					break;
 				}
 			}
 		}
 		
-		if (playerInputInput != null)
+		if (pressingInput != null)
 		{
 			SoundMenuManager.Instance.PlayButtonValidateSound();
-            GameManager.Instance.mainPlayerInput = playerInputInput;
+            GameManager.Instance.mainPlayerInput = pressingInput;
 			GameManager.Instance.LoadScene(Const.SCENE_MENURULES, true);
 		}
 		

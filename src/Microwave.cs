@@ -245,13 +245,13 @@ internal class Microwave : Alive
         // Skins are numbered from 1 in child names, so SKIN1 matches names containing "01". This
         // only works for indices below 10.
         int skinIndex = ((int)skin) + 1; // +1 to skip first element 
-        string num = "0" + skinIndex;
+        string skinNumber = "0" + skinIndex;
         foreach (GameObject container in skinsParentList)
         {
             container.GetComponent<SpriteRenderer>().enabled = false;
             foreach (Transform child in container.transform)
             {
-                if (child.gameObject.name.Contains(num))
+                if (child.gameObject.name.Contains(skinNumber))
                 {
                     child.gameObject.SetActive(true);
                 }

@@ -30,9 +30,9 @@ public class MicrowaveController : MonoBehaviour
 
         _UpdateAxis();
 
-        EdibleItem node = _GetClosestEdibleItem();
+        EdibleItem closestItem = _GetClosestEdibleItem();
 
-        if (null != node)
+        if (null != closestItem)
         {
             PlayerInput playerInput = _GetInput();
             // A grab needs a local input, a fresh press, an empty microwave and a catchable
@@ -40,9 +40,9 @@ public class MicrowaveController : MonoBehaviour
             if(null != playerInput
                 && playerInput.GetButtonDown(GameInput.BUTTON.CATCH)
                 && m_microwave.grabbedItem == null
-                && node.isCatchable)
+                && closestItem.isCatchable)
             {
-                m_microwave.GrabItem(node);
+                m_microwave.GrabItem(closestItem);
             }
         }
     }
