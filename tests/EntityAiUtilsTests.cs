@@ -1,4 +1,4 @@
-// Tests jobs 23-26: AI state machine, entities (atlas, types, buffs, triggers, sorting), utils and timers, network sync.
+// Tests the AI state machine, entities (atlas, types, buffs, triggers, sorting), utils and timers, network sync.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -142,10 +142,10 @@ public class EntityAiUtilsTests
 		public int[] lives;
 	}
 
-	//### the jobs ##############################################
+	//### features ##############################################
 
 	[Fact]
-	public void Job23_AI_NamedStateRunsThenItsNextState_MovesTheEntity()
+	public void AI_NamedStateRunsThenItsNextState_MovesTheEntity()
 	{
 		World();
 		Alive bot = MakeAlive("Bot", Vector3.zero, true);
@@ -163,7 +163,7 @@ public class EntityAiUtilsTests
 	}
 
 	[Fact]
-	public void Job24_Entities_AtlasFindsByTypeWithSubTypesAndByName()
+	public void Entities_AtlasFindsByTypeWithSubTypesAndByName()
 	{
 		TestGame.StartLevel();
 		List<IAtlasItem> alive = new List<IAtlasItem>();
@@ -182,7 +182,7 @@ public class EntityAiUtilsTests
 	}
 
 	[Fact]
-	public void Job25_Utils_ObjectToBase64AndBack_StringThroughNetworkStream()
+	public void Utils_ObjectToBase64AndBack_StringThroughNetworkStream()
 	{
 		Score score = new Score { player = "P1", lives = new[] { 3, 1 } };
 		Score back = Utils.StringToObject<Score>(Utils.ObjectToString(score));
@@ -200,7 +200,7 @@ public class EntityAiUtilsTests
 	}
 
 	[Fact]
-	public void Job26_NetworkSync_OwnerWritesPositionAndSpeed_RemoteInterpolates()
+	public void NetworkSync_OwnerWritesPositionAndSpeed_RemoteInterpolates()
 	{
 		World();
 		Alive owner = MakeAlive("Owner", new Vector3(1f, 2f, 0f));

@@ -1,4 +1,4 @@
-// Tests the game's flow: boot, splash screen, rules screen and scene change (jobs 1, 2, 3, 6).
+// Tests the game's flow: boot, splash screen, rules screen and scene change.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -65,10 +65,10 @@ public class FlowTests
 		return seen;
 	}
 
-	//### jobs ##################################################
+	//### features ##############################################
 
 	[Fact]
-	public void Job01_Boot_BlackThenFadesOut_VersionRead_InputPerController_SurvivesLoads_ExitQuits()
+	public void Boot_BlackThenFadesOut_VersionRead_InputPerController_SurvivesLoads_ExitQuits()
 	{
 		TestGame.Start(Const.SCENE_MENUSPLASH);
 		int errors = Debug.errorCount;
@@ -98,7 +98,7 @@ public class FlowTests
 	}
 
 	[Fact]
-	public void Job02_Splash_AfterFadeOut_AButtonMakesItsPlayerMainAndOpensRules_VersionShown()
+	public void Splash_AfterFadeOut_AButtonMakesItsPlayerMainAndOpensRules_VersionShown()
 	{
 		PlayerInput keyboard = StartWithPad(Const.SCENE_MENUSPLASH);
 		Assert.Equal("1.0.0", TestGame.Find<UITextVersion>().GetComponent<Text>().text);
@@ -114,7 +114,7 @@ public class FlowTests
 	}
 
 	[Fact]
-	public void Job03_Rules_AfterFadeOut_ButtonSetsMainStopsMusicStartsGame_FrenchText()
+	public void Rules_AfterFadeOut_ButtonSetsMainStopsMusicStartsGame_FrenchText()
 	{
 		CultureInfo culture = CultureInfo.CurrentUICulture;
 		try
@@ -145,7 +145,7 @@ public class FlowTests
 	}
 
 	[Fact]
-	public void Job06_SceneChange_FadesToBlackLoadsFadesOut_InEventOrder()
+	public void SceneChange_FadesToBlackLoadsFadesOut_InEventOrder()
 	{
 		TestGame.Start(Const.SCENE_MENUSPLASH);
 		Engine.Run(1.6f);
@@ -168,7 +168,7 @@ public class FlowTests
 		Assert.Equal(new[] { GameEventTypes.FADEIN_START, GameEventTypes.FADEIN_END, GameEventTypes.FADEOUT_START, GameEventTypes.FADEOUT_END }, seen);
 	}
 
-	//### rules the jobs rest on ################################
+	//### rules under the features ##############################
 
 	[Fact]
 	public void GameManager_DuplicateInEachNextScene_IsDestroyed_TheFirstKeepsItsInputs()

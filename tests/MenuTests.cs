@@ -1,4 +1,4 @@
-// Tests the main menu: its popups, the team choice and the menu buttons (jobs 4, 5).
+// Tests the main menu: its popups, the team choice and the menu buttons.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -59,10 +59,10 @@ public class MenuTests
 		Assert.Equal(POPUPTYPE.MAIN, Open());
 	}
 
-	//### jobs ##################################################
+	//### features ##############################################
 
 	[Fact]
-	public void Job04_MainMenu_1PDifficultyThenTeamChoice_RecordsSettingsAndStartsTheGame()
+	public void MainMenu_1PDifficultyThenTeamChoice_RecordsSettingsAndStartsTheGame()
 	{
 		StartMenu();
 		PlayerInput keyboard = GameManager.Instance.GetKeyboardInput();
@@ -90,7 +90,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void Job05_MenuButtons_StickMouseOverClickValidateAndCancel_RaiseEventsWithThePlayersInput()
+	public void MenuButtons_StickMouseOverClickValidateAndCancel_RaiseEventsWithThePlayersInput()
 	{
 		StartMenu();
 		PlayerInput keyboard = GameManager.Instance.GetKeyboardInput();
@@ -143,7 +143,7 @@ public class MenuTests
 		Assert.Equal(new[] { (GameEventTypes.MENU_MAIN_RULES, keyboard), (GameEventTypes.MENU_RULES_BACK, keyboard), (GameEventTypes.MENU_MAIN_2P, keyboard) }, raised);
 	}
 
-	//### rules the jobs rest on ################################
+	//### rules under the features ##############################
 
 	[Theory]
 	[InlineData(3, KeyCode.Return, Const.SCENE_GAMEMAIN)]

@@ -1,4 +1,4 @@
-// Tests jobs 14-17 through the example's scenes: pause, change controls, end screen and input.
+// Tests pause, change controls, end screen and input, through the example's scenes.
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
@@ -82,10 +82,10 @@ public class PauseInputTests
 		Engine.Step();
 	}
 
-	//### the jobs ##############################################
+	//### features ##############################################
 
 	[Fact]
-	public void Job14_Pause_EscapeFreezesGreysAndOpensPopup_EscapeResumes()
+	public void Pause_EscapeFreezesGreysAndOpensPopup_EscapeResumes()
 	{
 		// Escape during the 3-2-1-GO leaves the countdown running.
 		TestGame.Start(Const.SCENE_GAMEMAIN);
@@ -116,7 +116,7 @@ public class PauseInputTests
 	}
 
 	[Fact]
-	public void Job15_ChangeControls_RebindsKeysInTurnThenBackToPause()
+	public void ChangeControls_RebindsKeysInTurnThenBackToPause()
 	{
 		TestGame.StartLevel();
 		Pause();
@@ -149,7 +149,7 @@ public class PauseInputTests
 	}
 
 	[Fact]
-	public void Job16_EndScreen_AfterFadeAnyKeyReturnsToSplash()
+	public void EndScreen_AfterFadeAnyKeyReturnsToSplash()
 	{
 		TestGame.Start(Const.SCENE_ENDSCREEN);
 		TestGame.Press(KeyCode.Return);
@@ -162,7 +162,7 @@ public class PauseInputTests
 	}
 
 	[Fact]
-	public void Job17_Input_PadsInOrderThenKeyboard_AzertyOnFrench()
+	public void Input_PadsInOrderThenKeyboard_AzertyOnFrench()
 	{
 		CultureInfo saved = CultureInfo.CurrentUICulture;
 		try
@@ -202,7 +202,7 @@ public class PauseInputTests
 		}
 	}
 
-	//### rules under the jobs ##################################
+	//### rules under the features ##############################
 
 	[Fact]
 	public void PausePopup_Exit_LoadsSplash()

@@ -1,4 +1,4 @@
-// Tests the level in play: start, item waves, microwaves, explosions, lives, level end and game over (jobs 7-13).
+// Tests the level in play: start, item waves, microwaves, explosions, lives, level end and game over.
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -127,10 +127,10 @@ public class PlayTests
 		Assert.Equal(new Vector3(expected.r, expected.g, expected.b), new Vector3(actual.r, actual.g, actual.b));
 	}
 
-	//### jobs ##################################################
+	//### features ##############################################
 
 	[Fact]
-	public void Job07_LevelStart_Counts321GoThenFightsAndStartsWaves_NoMoveOrGrabBefore()
+	public void LevelStart_Counts321GoThenFightsAndStartsWaves_NoMoveOrGrabBefore()
 	{
 		TestGame.Start(Const.SCENE_GAMEMAIN);
 		Engine.Step();
@@ -165,7 +165,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void Job08_ItemWaves_DropOnFreeSpawnersEachInterval_ItemsBounceTwiceAndLand()
+	public void ItemWaves_DropOnFreeSpawnersEachInterval_ItemsBounceTwiceAndLand()
 	{
 		ToInGame();
 		List<Vector2> spawners = All<EdibleItemSpawner>().ConvertAll(s => (Vector2)s.transform.position);
@@ -204,7 +204,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void Job09_MicrowavePlay_StickMoves_CatchGrabsNearest_TimerCountsDownThenExplodes()
+	public void MicrowavePlay_StickMoves_CatchGrabsNearest_TimerCountsDownThenExplodes()
 	{
 		ToInGame();
 		Microwave p1 = Player(P1);
@@ -234,7 +234,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void Job10_Explosion_HitsTheOtherMicrowaveOnce_EjectsItsItem_SparesTheOwner()
+	public void Explosion_HitsTheOtherMicrowaveOnce_EjectsItsItem_SparesTheOwner()
 	{
 		ToInGame(withPad: true);
 		Microwave p1 = Player(P1);
@@ -278,7 +278,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void Job11_LifeAndDeath_HitCostsALifeBlinksAndHidesItsImage_DeathAfterDyingTime()
+	public void LifeAndDeath_HitCostsALifeBlinksAndHidesItsImage_DeathAfterDyingTime()
 	{
 		ToInGame();
 		Microwave p2 = Player(P2);
@@ -314,7 +314,7 @@ public class PlayTests
 	}
 
 	[Fact]
-	public void Job12_LevelEnd_FirstDeathShowsTheWinner_GreysStopsMusic_ThenGameOverPopup()
+	public void LevelEnd_FirstDeathShowsTheWinner_GreysStopsMusic_ThenGameOverPopup()
 	{
 		ToInGame();
 		Microwave p1 = Player(P1);
@@ -344,7 +344,7 @@ public class PlayTests
 	[Theory]
 	[InlineData(0, Const.SCENE_GAMEMAIN)]
 	[InlineData(1, Const.SCENE_MENUSPLASH)]
-	public void Job13_GameOverPopup_RetryReloadsTheLevel_ExitGoesToSplash(int downs, string scene)
+	public void GameOverPopup_RetryReloadsTheLevel_ExitGoesToSplash(int downs, string scene)
 	{
 		ToInGame();
 		Player(P2).Hit(3, ETYPE.EXPLOSION);
@@ -377,7 +377,7 @@ public class PlayTests
 		}
 	}
 
-	//### rules the jobs rest on ################################
+	//### rules under the features ##############################
 
 	[Fact]
 	public void SpawnManager_Waves_RunWave1ToWave10ThenStop_Wave10DropsTheCupNoodleAtTheCentre()

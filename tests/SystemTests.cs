@@ -1,4 +1,4 @@
-// Tests jobs 18-22: events, camera, sound, effects, speech bubbles and quotes.
+// Tests events, camera, sound, effects, speech bubbles and quotes.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -63,10 +63,10 @@ public class SystemTests
 		return fx;
 	}
 
-	//### the jobs ##############################################
+	//### features ##############################################
 
 	[Fact]
-	public void Job18_Events_EventRaisedInAFrameReachesListenersInTheNext()
+	public void Events_EventRaisedInAFrameReachesListenersInTheNext()
 	{
 		TestGame.Start(Const.SCENE_ENDSCREEN);
 		List<string> log = new List<string>();
@@ -89,7 +89,7 @@ public class SystemTests
 	}
 
 	[Fact]
-	public void Job19_Camera_FollowsEntityByAtlasNameAtItsSpeedWithinBounds()
+	public void Camera_FollowsEntityByAtlasNameAtItsSpeedWithinBounds()
 	{
 		World();
 		CameraManager camera = MainCamera();
@@ -109,7 +109,7 @@ public class SystemTests
 	}
 
 	[Fact]
-	public void Job20_Sound_ClipsQueueOntoFreeChannels_StopById()
+	public void Sound_ClipsQueueOntoFreeChannels_StopById()
 	{
 		World();
 		SoundEffectManager sounds = Sounds(2);
@@ -126,7 +126,7 @@ public class SystemTests
 	}
 
 	[Fact]
-	public void Job21_Effects_PlayFromPoolWithTtlAndFade_ThenReturnAndReuse()
+	public void Effects_PlayFromPoolWithTtlAndFade_ThenReturnAndReuse()
 	{
 		// The game scene's own factory, reached from the splash by two scene changes.
 		TestGame.Start(Const.SCENE_MENUSPLASH);
@@ -152,7 +152,7 @@ public class SystemTests
 	}
 
 	[Fact]
-	public void Job22_Speech_BubbleOnCanvasAtWorldPosition_LivesItsTtlFrozenByPause()
+	public void Speech_BubbleOnCanvasAtWorldPosition_LivesItsTtlFrozenByPause()
 	{
 		TestGame.StartLevel();
 		SpeechBubble bubble = SpeechManager.Instance.CreateSpeechBubble("Hello", SpeechManager.BUBBLESIZE.BIG, Vector2.zero);
@@ -169,7 +169,7 @@ public class SystemTests
 		Assert.True(bubble == null);
 	}
 
-	//### rules under the jobs ##################################
+	//### rules under the features ##############################
 
 	[Fact]
 	public void Events_AddTwiceDispatchesOnce_RemovedListenerGetsNothing()
