@@ -108,7 +108,7 @@ public class BubbleTimerText : MonoBehaviour
 		pos.x = (((Screen.width - Camera.main.pixelWidth) / 2f) + (pos.x * Camera.main.pixelWidth)) * canvasRectTransform.rect.width / Screen.width;
 		pos.y = (((Screen.height - Camera.main.pixelHeight) / 2f) + (pos.y * Camera.main.pixelHeight)) * canvasRectTransform.rect.height / Screen.height;
 
-		transform.position = new Vector3(0.0f,0.0f,0.0f);
+		transform.position = Vector3.zero;
 
 		rectTransform.anchoredPosition = pos;
 	}

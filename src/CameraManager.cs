@@ -246,7 +246,7 @@ public class CameraManager : MonoBehaviour
 
         Vector3 myPos = transform.position;
 
-        Vector3 offset = new Vector3(0f, 0f, 0f);
+        Vector3 offset = Vector3.zero;
 
         int correctionNumberX = 0;
         int correctionNumberY = 0;

@@ -230,7 +230,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public void CreatePlayerInput() {
-		GameObject go = Instantiate(playerInputPrefab, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity) as GameObject;
+		GameObject go = Instantiate(playerInputPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 		go.transform.SetParent(this.transform);
 		localPlayerInputs.Add(go.GetComponent<PlayerInput>());
 	}

@@ -10,7 +10,7 @@ public class SpeechBubble : MonoBehaviour
 	public string text;
 
 	public float ttl = 3.0f;
-	public Vector3 localScale = new Vector3(1.0f, 1.0f, 1.0f);
+	public Vector3 localScale = Vector3.one;
 	[HideInInspector] public Vector2 worldPosition = Vector2.zero;
 	private Text textField;
 	private RectTransform rectTransform;
@@ -87,7 +87,7 @@ public class SpeechBubble : MonoBehaviour
 		pos.y = (((Screen.height - Camera.main.pixelHeight) / 2f) + (pos.y * Camera.main.pixelHeight)) * canvasRectTransform.rect.height / Screen.height;
 
 		// Position is reset before setting anchoredPosition, which then gives the final place.
-		transform.position = new Vector3(0.0f,0.0f,0.0f);
+		transform.position = Vector3.zero;
 
 		rectTransform.anchoredPosition = pos;
 	}
